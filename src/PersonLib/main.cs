@@ -19,6 +19,11 @@ namespace PersonLib {
         internal Predicate<object> CanExecuteHandler;
         internal Action<object> ExecuteHandler;
 
+        public RelayCommand(Predicate<object> canExecute, Action<object> execute) {
+            CanExecuteHandler = canExecute;
+            ExecuteHandler = execute;
+        }
+
         [CompilationMapping(SourceConstructFlags.Field, 0)]
         public Predicate<object> _canExecute {
             get { return CanExecuteHandler; }
@@ -56,6 +61,14 @@ namespace PersonLib {
         internal double seniority;
         internal int monthes;
         internal double wage;
+
+        public PersonModel(string name, double seniority, double wage, int monthes) {
+            this.name = name;
+            this.seniority = seniority;
+            this.wage = wage;
+            this.monthes = monthes;
+        }
+
         public string Name {
             set {
                 name = value;
@@ -98,6 +111,16 @@ namespace PersonLib {
         public FSharpEvent<PropertyChangedEventHandler, PropertyChangedEventArgs> propertyChanged;
         internal IDictionary<string, string> ErrorMessages;
         internal int InitState;
+
+        public PersonViewModel(PersonModel model) {
+            FSharpRef<PersonViewModel> self = new FSharpRef<PersonViewModel>(null);
+            self.contents = this;
+            ModelData = model;
+            propertyChanged = new FSharpEvent<PropertyChangedEventHandler, PropertyChangedEventArgs>();
+            ErrorMessages = new Dictionary<string, string>();
+            InitState = 1;
+            Microsoft.FSharp.Core.CompilerServices.RuntimeHelpers.CreateEvent<PropertyChangedEventHandler, PropertyChangedEventArgs>(new EventBridge.PropertyChangedAdder(this), new EventBridge.PropertyChangedRemover(this), new EventBridge.PropertyChangedHandlerFactory()).AddHandler(new PropertyChangedEventHandler(new EventBridge.PersonChangeForwarder(self).Invoke));
+        }
 
         [CompilationMapping(SourceConstructFlags.Field, 0)]
         public double total {
@@ -286,6 +309,16 @@ namespace PersonLib {
         public PersonViewModel _SelectorPerson;
         internal FSharpEvent<PropertyChangedEventHandler, PropertyChangedEventArgs> PropertyChangedEvent;
         internal int InitState;
+
+        public PresonEditeViewModel() {
+            FSharpRef<PresonEditeViewModel> self = new FSharpRef<PresonEditeViewModel>(null);
+            self.contents = this;
+            _Persons = new GetDatas().GetPersons();
+            _LPersons = new ListCollectionView(_Persons);
+            PropertyChangedEvent = new FSharpEvent<PropertyChangedEventHandler, PropertyChangedEventArgs>();
+            InitState = 1;
+            Microsoft.FSharp.Core.CompilerServices.RuntimeHelpers.CreateEvent<EventHandler, EventArgs>(new EventBridge.CurrentChangedAdder(_LPersons), new EventBridge.CurrentChangedRemover(_LPersons), new EventBridge.EventHandlerFactory()).AddHandler(new EventHandler(new EventBridge.SelectorChangedForwarder(self).Invoke));
+        }
 
         [CompilationMapping(SourceConstructFlags.Field, 3)]
         public FSharpEvent<PropertyChangedEventHandler, PropertyChangedEventArgs> _propertyChanged {
