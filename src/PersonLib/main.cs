@@ -294,10 +294,7 @@ namespace PersonLib {
     public class GetDatas {
         public ObservableCollection<PersonViewModel> GetPersons() {
             IEnumerable<PersonViewModel> persons = new EventBridge.PersonSequence(0, null, 0, null);
-
-            ObservableCollection<PersonViewModel> localBank;
-            localBank = new ObservableCollection<PersonViewModel>(persons);
-            return localBank;
+            return new ObservableCollection<PersonViewModel>(persons);
         }
     }
 
