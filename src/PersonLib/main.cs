@@ -183,7 +183,7 @@ namespace PersonLib {
                 if (Volatile.Read(ref InitState) < 1) {
                     LanguagePrimitives.IntrinsicFunctions.FailInit();
                 }
-                return ModelData.Seniority + ModelData.Monthes * 1.0 * ModelData.Wage;
+                return ModelData.Seniority + ModelData.Monthes * ModelData.Wage;
             }
         }
 
