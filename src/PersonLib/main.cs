@@ -448,8 +448,7 @@ namespace EventSupport {
             }
 
             internal void Invoke(object sender, PropertyChangedEventArgs e) {
-                PersonLib.PersonViewModel viewModel = LanguagePrimitives.IntrinsicFunctions.CheckThis<PersonLib.PersonViewModel>(target.contents);
-                viewModel.DataChanged(sender, e);
+                LanguagePrimitives.IntrinsicFunctions.CheckThis<PersonLib.PersonViewModel>(target.contents).DataChanged(sender, e);
             }
         }
 
@@ -608,8 +607,7 @@ namespace EventSupport {
             }
 
             internal void Invoke(object sender, EventArgs e) {
-                PersonLib.PresonEditeViewModel viewModel = LanguagePrimitives.IntrinsicFunctions.CheckThis<PersonLib.PresonEditeViewModel>(target.contents);
-                viewModel.SelectorChanged<object, EventArgs>(sender, e);
+                LanguagePrimitives.IntrinsicFunctions.CheckThis<PersonLib.PresonEditeViewModel>(target.contents).SelectorChanged<object, EventArgs>(sender, e);
             }
         }
     }
